@@ -68,7 +68,7 @@ namespace DicomEcho
             var ch = e.KeyChar;
 
             // Si le caractère n'est pas un chiffre et n'est pas la touche de suppression
-            if (!Char.IsDigit(ch) && ch != 8)
+            if (!Char.IsDigit(ch) && ch != (char)Keys.Back)
             {
                 e.Handled = true; // Empêcher l'entrée du caractère
             }
